@@ -64,14 +64,11 @@ namespace KBiResodBD
                 else
                     return result2;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
+                // The server may have applied the delta already, so it is not sent again.
                 this.InicializaServer();
-                object result2 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result2 == null)
-                    return DBNull.Value;
-                else
-                    return result2;
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -159,8 +156,8 @@ namespace KBiResodBD
             }
             catch (TimeoutException e)
             {
-                // Unlike AS_ApplyUpdates and AS_GetRecords, a timeout here is not retried. The
-                // caller receives the exception type name followed by the inactivity message.
+                // Unlike AS_GetRecords, a timeout here is not retried. The caller receives the
+                // exception type name followed by the inactivity message.
                 throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
@@ -495,15 +492,11 @@ namespace KBiResodBD
                 pDataOUT = (object)pData2;
                 return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
+                // The server may have executed the statement already, so it is not sent again.
                 this.InicializaServer();
-                object[] pData = (object[])pDataIN;
-                object[] pData2;
-
-                int result = this.com.EjecutarSQL(pData, out pData2, out pStError);
-                pDataOUT = (object)pData2;
-                return result;
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

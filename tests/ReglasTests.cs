@@ -22,9 +22,10 @@ namespace KBiResodBD.Tests
                 s.Aplicar("RECONEXION", "r1");
                 s.Host.Close();
                 s.Host = ServidorAplicacion.ServidorKBiResod.Abrir(s.Puerto);
-                s.Aplicar("RECONEXION", "r2");
+                int recsOut;
+                object pars = DBNull.Value;
                 object owner = null;
-                Assert.Equal(2, s.App.AS_GetParams("RECONEXION", ref owner));
+                Assert.Equal("r1", s.App.AS_GetRecords("RECONEXION", -1, out recsOut, 0, null, ref pars, ref owner));
             }
         }
 

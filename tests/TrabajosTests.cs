@@ -1,4 +1,7 @@
 using System;
+using System.Reflection;
+using System.ServiceModel;
+using System.Threading;
 using Xunit;
 
 namespace KBiResodBD.Tests
@@ -67,6 +70,17 @@ namespace KBiResodBD.Tests
                 int recsOut;
                 object pars = DBNull.Value;
                 Assert.Equal("7;Rosa", s.App.AS_GetRecords("APLICAR", -1, out recsOut, 0, null, ref pars, ref owner));
+
+                // A delta that the server applies after the wait has ended is reported, not sent again.
+                ((IContextChannel)typeof(KBiResod).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(s.Kb)).OperationTimeout = TimeSpan.FromSeconds(1);
+                object proveedores = typeof(ServidorAplicacion.ServidorKBiResod).GetField("proveedores", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                ManualResetEvent tomado = new ManualResetEvent(false);
+                Thread ocupado = new Thread(() => { lock (proveedores) { tomado.Set(); Thread.Sleep(3000); } });
+                ocupado.Start();
+                tomado.WaitOne();
+                Assert.Throws<System.Runtime.InteropServices.COMException>(() => s.App.AS_ApplyUpdates("APLICAR", "8;Eva", 0, out errores, ref owner));
+                ocupado.Join();
+                Assert.Equal(2, s.App.AS_GetParams("APLICAR", ref owner));
             }
         }
 
