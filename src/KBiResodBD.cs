@@ -506,8 +506,8 @@ namespace KBiResodBD
         /// <summary>
         /// Rebuilds the channel and replays the last login. It uses the values from the last
         /// Set_Appserver and ProgramLogin calls, so both must have run at least once before any
-        /// retry path is reached. The rebuilt channel replaces the old one in com, and the old one
-        /// is not closed here.
+        /// retry path is reached. The rebuilt channel replaces the old one in com, and Set_Appserver
+        /// aborts the old one.
         /// </summary>
         private void InicializaServer()
         {
@@ -528,6 +528,8 @@ namespace KBiResodBD
             g_valueA = valueA;
             g_valueB = valueB;
             ServiceWrapper<IKBiResodWCF> sw = new ServiceWrapper<IKBiResodWCF>(valueA, valueB);
+            if (this.com != null)
+                ((IClientChannel)this.com).Abort();
             com = sw.Channel;
         }
 
