@@ -151,8 +151,7 @@ namespace KBiResodBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                object result2 = this.com.AS_DataRequest(ProviderName, objs);
-                return result2;
+                return this.com.AS_DataRequest(ProviderName, objs);
             }
             catch (TimeoutException e)
             {
@@ -178,8 +177,7 @@ namespace KBiResodBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                object result2 = this.com.AS_GetProviderNames();
-                return result2;
+                return this.com.AS_GetProviderNames();
             }
             catch (TimeoutException e)
             {
@@ -203,8 +201,7 @@ namespace KBiResodBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                object result2 = this.com.AS_GetParams(ProviderName, ref OwnerData);
-                return result2;
+                return this.com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException e)
             {
@@ -228,8 +225,7 @@ namespace KBiResodBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                object result2 = this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return result2;
+                return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException e)
             {
@@ -275,7 +271,7 @@ namespace KBiResodBD
                 object[] arrPrograma = (object[])p_data_in;
                 object[] pDataOUT;
                 int result = this.com.ProgramLogin(arrPrograma, out pDataOUT, out p_txtError);
-                p_data_out = (object)pDataOUT;
+                p_data_out = pDataOUT;
                 return result;
             }
             catch (FaultException e)
@@ -286,15 +282,15 @@ namespace KBiResodBD
             {
                 // Connection and timeout failures are returned, not thrown: the result is 0, the
                 // output is the boxed 0 and the text carries the exception message.
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = e.Message;
-                return (int)0;
+                return 0;
             }
             catch (TimeoutException e)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = e.Message;
-                return (int)0;
+                return 0;
             }
             catch (Exception e)
             {
@@ -319,7 +315,7 @@ namespace KBiResodBD
             {
                 object[] pDataOUT2;
                 int result = this.com.Generic(objs, out pDataOUT2);
-                pDataOUT = (object)pDataOUT2;
+                pDataOUT = pDataOUT2;
                 return result;
             }
             catch (FaultException e)
@@ -398,7 +394,7 @@ namespace KBiResodBD
                 object[] pArra = (object[])pArrPrograma;
                 object[] pData2;
                 this.com.BuscarPathProgramaArreglo(pArra, pStParams, pStTipUsua, pStCodUsua, out pData2);
-                pDataOUT = (object)pData2;
+                pDataOUT = pData2;
             }
             catch (FaultException e)
             {
@@ -422,8 +418,7 @@ namespace KBiResodBD
             try
             {
                 object[] pData = (object[])pDataIN;
-                int result = this.com.GenerarRMT(pData);
-                return result;
+                return this.com.GenerarRMT(pData);
             }
             catch (FaultException e)
             {
@@ -474,7 +469,7 @@ namespace KBiResodBD
                 object[] pData2;
 
                 int result = this.com.EjecutarSQL(pData, out pData2, out pStError);
-                pDataOUT = (object)pData2;
+                pDataOUT = pData2;
                 return result;
             }
             catch (FaultException e)
@@ -489,7 +484,7 @@ namespace KBiResodBD
                 object[] pData = (object[])pDataIN;
                 object[] pData2;
                 var result = this.com.EjecutarSQL(pData, out pData2, out pStError);
-                pDataOUT = (object)pData2;
+                pDataOUT = pData2;
                 return result;
             }
             catch (TimeoutException e)
