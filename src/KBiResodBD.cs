@@ -85,7 +85,7 @@ namespace KBiResodBD
             if (Params is DBNull)
                 Params = "";
             object[] pParams;
-            if ((Params is object[]) && !(Params is DBNull))
+            if (Params is object[])
             {
                 pParams = (object[])Params;
             }
