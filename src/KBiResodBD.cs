@@ -24,8 +24,8 @@ namespace KBiResodBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         /// <summary>
         /// This user-facing text is appended to the exception type name for timeouts, and in the
@@ -391,9 +391,9 @@ namespace KBiResodBD
             {
                 // The cast is inside the try, so a non-array input is reported as an
                 // InvalidCastException message through the general catch.
-                object[] pArra = (object[])pArrPrograma;
+                object[] arrPrograma = (object[])pArrPrograma;
                 object[] pData2;
-                this.com.BuscarPathProgramaArreglo(pArra, pStParams, pStTipUsua, pStCodUsua, out pData2);
+                this.com.BuscarPathProgramaArreglo(arrPrograma, pStParams, pStTipUsua, pStCodUsua, out pData2);
                 pDataOUT = pData2;
             }
             catch (FaultException e)
@@ -506,7 +506,7 @@ namespace KBiResodBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A login result of 1 is treated as a refusal and stops the retry. A communication or
             // timeout failure inside this nested ProgramLogin returns 0 with the error in
             // g_Txterror, so it does not throw here, and the retried call that follows meets the
@@ -515,13 +515,13 @@ namespace KBiResodBD
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
         /// <summary>
-        /// Stores both values before building the channel so that InicializaServer can rebuild the
-        /// same endpoint after a dropped connection.
+        /// valueA is the server's host and valueB its TCP port. Both are stored before building the
+        /// channel so that InicializaServer can rebuild the same endpoint after a dropped connection.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             ServiceWrapper<IKBiResodWCF> sw = new ServiceWrapper<IKBiResodWCF>(valueA, valueB);
             if (this.com != null)
                 ((IClientChannel)this.com).Abort();
